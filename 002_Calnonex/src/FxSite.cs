@@ -82,7 +82,7 @@ namespace Calnonex
             {
                 if (String.IsNullOrWhiteSpace(m_sUsername)|| String.IsNullOrWhiteSpace(m_sPassword))
                 {
-                    return LOGIN_RESULT.LOGIN_UIDPWDERROR;
+                    return LOGIN_RESULT.LOGIN_RESULT_INCORRECT_LOGIN_INFO;
                 }
 
                 Fx_Browser.Navigate(m_sLoginURL);
@@ -90,25 +90,25 @@ namespace Calnonex
                 if (WaitLoadPage(40) == -1)
                 {
                     Console.WriteLine("Load Home Page TimeOuted");
-                    return LOGIN_RESULT.LOGIN_TIMEOUTED;
+                    return LOGIN_RESULT.LOGIN_RESULT_TIMEOUT;
                 }
                 Console.WriteLine("home-page load completed");
 
                 HtmlDocument doc = GetDocument();
                 if (doc == null)
                 {
-                    return LOGIN_RESULT.LOGIN_ERROR;
+                    return LOGIN_RESULT.LOGIN_RESULT_OTHER_ERROR;
                 }
                 // The maintenance notice is checked before looking for the login fields, which are
                 // absent during maintenance.
                 if (doc.Body.InnerText.Trim().IndexOf("メンテナンス中") > -1)
                 {
-                    return LOGIN_RESULT.LOGIN_MAINTAINING;
+                    return LOGIN_RESULT.LOGIN_RESULT_MAINTAINED;
                 }
                 HtmlElement ele = doc.GetElementById("loginId");
                 if (ele == null)
                 {
-                    return LOGIN_RESULT.LOGIN_ERROR;
+                    return LOGIN_RESULT.LOGIN_RESULT_OTHER_ERROR;
                 }
                 ele.Focus();
                 ele.SetAttribute("Value", m_sUsername);
@@ -116,7 +116,7 @@ namespace Calnonex
                 HtmlElement ele1 = doc.GetElementById("password");
                 if (ele1 == null)
                 {
-                    return LOGIN_RESULT.LOGIN_ERROR;
+                    return LOGIN_RESULT.LOGIN_RESULT_OTHER_ERROR;
                 }
                 ele1.Focus();
                 ele1.SetAttribute("Value", m_sPassword);
@@ -128,13 +128,13 @@ namespace Calnonex
 
                 if (WaitLoadPage(40) == -1)
                 {
-                    return LOGIN_RESULT.LOGIN_TIMEOUTED;
+                    return LOGIN_RESULT.LOGIN_RESULT_TIMEOUT;
                 }
                 
                 StartCheckTime();
 
                 string fx_message = "";
-                LOGIN_RESULT fx_result = LOGIN_RESULT.LOGIN_SUCCESS;
+                LOGIN_RESULT fx_result = LOGIN_RESULT.LOGIN_RESULT_SUCCESS;
                 do
                 {
                     Application.DoEvents();
@@ -142,7 +142,7 @@ namespace Calnonex
                     if (CheckTimeOuted(60))
                     {
                         Console.WriteLine("Login Timeouted");
-                        return LOGIN_RESULT.LOGIN_TIMEOUTED;
+                        return LOGIN_RESULT.LOGIN_RESULT_TIMEOUT;
                     }
                     // Reaching the frameset page is the only success signal. Otherwise error texts
                     // are polled until the 60-second limit.
@@ -158,10 +158,10 @@ namespace Calnonex
                 } while (true);
                 Application.DoEvents();
                 Thread.Sleep(500);
-                return LOGIN_RESULT.LOGIN_SUCCESS;
+                return LOGIN_RESULT.LOGIN_RESULT_SUCCESS;
             }
             catch (Exception)
-            { return LOGIN_RESULT.LOGIN_FAILED; }
+            { return LOGIN_RESULT.LOGIN_RESULT_OTHER_ERROR; }
         }
 
         public override bool Fx_CheckLogin()
@@ -202,7 +202,7 @@ namespace Calnonex
             if (doc == null)
             {
                 
-                loginResult = LOGIN_RESULT.LOGIN_ERROR;
+                loginResult = LOGIN_RESULT.LOGIN_RESULT_OTHER_ERROR;
                 return false;
             }
 
@@ -211,21 +211,21 @@ namespace Calnonex
             if (body_text.IndexOf("ユーザーID:必須入力です。", StringComparison.OrdinalIgnoreCase) > 0)
             {
                 message = "ユーザーID:必須入力です。";
-                loginResult = LOGIN_RESULT.LOGIN_UIDPWDERROR;
+                loginResult = LOGIN_RESULT.LOGIN_RESULT_INCORRECT_LOGIN_INFO;
                 return true;
             }
 
             if (body_text.IndexOf("パスワード:必須入力です。", StringComparison.OrdinalIgnoreCase) > 0)
             {
                 message = "パスワード:必須入力です。";
-                loginResult = LOGIN_RESULT.LOGIN_UIDPWDERROR;
+                loginResult = LOGIN_RESULT.LOGIN_RESULT_INCORRECT_LOGIN_INFO;
                 return true;
             }
 
             if (body_text.IndexOf("口座番号またはパスワードが正しくありません。") >= 0)
             {
                 message = "ユーザーID または、パスワードが誤っています。";
-                loginResult = LOGIN_RESULT.LOGIN_UIDPWDERROR;
+                loginResult = LOGIN_RESULT.LOGIN_RESULT_INCORRECT_LOGIN_INFO;
                 return true;
             }
 
@@ -235,7 +235,7 @@ namespace Calnonex
             if (body_text.IndexOf("別画面でログイン中のためご利用いただけません。",StringComparison.OrdinalIgnoreCase) >= 0)
             {
                 message = "別画面でログイン中のためご利用いただけません。";
-                loginResult = LOGIN_RESULT.LOGIN_OTHERLOGIN;
+                loginResult = LOGIN_RESULT.LOGIN_RESULT_OTHERWINDOW;
                 Fx_LogOut();
                 return true;
             }
@@ -243,7 +243,7 @@ namespace Calnonex
             if (body_text.IndexOf("この口座ではログインすることは出来ません。") >= 0)
             {
                 message = "この口座ではログインすることは出来ません。";
-                loginResult = LOGIN_RESULT.LOGIN_ACCESSFORBIDDEN;
+                loginResult = LOGIN_RESULT.LOGIN_RESULT_CAN_NOT_LOGIN;
                 return true;
             }
 

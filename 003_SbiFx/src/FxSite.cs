@@ -79,13 +79,13 @@ namespace SbiFx
             {
                 if (string.IsNullOrWhiteSpace(m_sUsername) || string.IsNullOrWhiteSpace(m_sPassword))
                 {
-                    return LOGIN_RESULT.LOGIN_FAILED_LOGIN;
+                    return LOGIN_RESULT.LOGIN_RESULT_INCORRECT_LOGIN_INFO;
                 }
                 Fx_Browser.Navigate(this.m_sLoginURL);
                 if (WaitLoadPage(40) == -1)
                 {
                     Console.WriteLine("Load Home Page TimeOuted");
-                    return LOGIN_RESULT.LOGIN_FAILED_TIMEOUT;
+                    return LOGIN_RESULT.LOGIN_RESULT_TIMEOUT;
                 }
                 Console.WriteLine("home-page load completed");
 
@@ -93,20 +93,20 @@ namespace SbiFx
                 HtmlDocument doc = GetDocument();   //入力する場合はhtmlを取得するメソッドを使用する。
                 if (doc == null)
                 {
-                    return LOGIN_RESULT.LOGIN_FAILED_OTHER;
+                    return LOGIN_RESULT.LOGIN_RESULT_OTHER_ERROR;
                 }
 
                 HtmlElement eleLoginId = doc.GetElementById("MemberId");
                 if (eleLoginId == null)
                 {
-                    return LOGIN_RESULT.LOGIN_FAILED_OTHER;
+                    return LOGIN_RESULT.LOGIN_RESULT_OTHER_ERROR;
                 }
                 eleLoginId.Focus();
                 eleLoginId.SetAttribute("Value", this.m_sUsername);
                 HtmlElement elePassword = doc.GetElementById("PassWord");
                 if (elePassword == null)
                 {
-                    return LOGIN_RESULT.LOGIN_FAILED_OTHER;
+                    return LOGIN_RESULT.LOGIN_RESULT_OTHER_ERROR;
                 }
                 elePassword.Focus();
                 elePassword.SetAttribute("Value", this.m_sPassword);
@@ -116,14 +116,14 @@ namespace SbiFx
                 HtmlElement submit = doc.GetElementById("login");
                 if (submit == null)
                 {
-                    return LOGIN_RESULT.LOGIN_FAILED_OTHER;
+                    return LOGIN_RESULT.LOGIN_RESULT_OTHER_ERROR;
                 }
                 submit.InvokeMember("Click");
                 StartCheckTime();
                 if (WaitLoadPage(40) == -1)
                 {
                     Console.WriteLine("LOGIN TimeOuted");
-                    return LOGIN_RESULT.LOGIN_FAILED_TIMEOUT;
+                    return LOGIN_RESULT.LOGIN_RESULT_TIMEOUT;
                 }
                 while (true)
                 {
@@ -132,7 +132,7 @@ namespace SbiFx
                     if (CheckTimeOuted(10))
                     {
                         Console.WriteLine("Login Timeouted");
-                        return LOGIN_RESULT.LOGIN_FAILED_TIMEOUT;
+                        return LOGIN_RESULT.LOGIN_RESULT_TIMEOUT;
                     }
                     if (GetDocument() != null
                         && GetDocument().Window != null
@@ -145,7 +145,7 @@ namespace SbiFx
                     if (Fx_Browser.Url.AbsoluteUri.IndexOf("result=error") > -1)
                     {
                         string message = "";
-                        LOGIN_RESULT result = LOGIN_RESULT.LOGIN_FAILED_NETWORK;
+                        LOGIN_RESULT result = LOGIN_RESULT.LOGIN_RESULT_NO_REPLY;
                         if (LoginError(ref message, ref result))
                         {
                             Console.WriteLine(message);
@@ -158,10 +158,10 @@ namespace SbiFx
             }
             catch (Exception)
             {
-                return LOGIN_RESULT.LOGIN_FAILED_NETWORK;
+                return LOGIN_RESULT.LOGIN_RESULT_NO_REPLY;
             }
 
-            return LOGIN_RESULT.LOGIN_SUCCESS;
+            return LOGIN_RESULT.LOGIN_RESULT_SUCCESS;
         }
 
         public override bool Fx_CheckLogin()
@@ -212,14 +212,14 @@ namespace SbiFx
             if (str.IndexOf("ログインIDまたはログインパスワードが違います", StringComparison.OrdinalIgnoreCase) > 0)
             {
                 message = "ログインIDまたはログインパスワードが違います。";
-                loginResult = LOGIN_RESULT.LOGIN_FAILED_LOGIN;
+                loginResult = LOGIN_RESULT.LOGIN_RESULT_INCORRECT_LOGIN_INFO;
                 return true;
             }
             //同じアカウントで他画面ログインしている場合
             if (str.IndexOf("別画面でログイン中のためご利用いただけません。", StringComparison.OrdinalIgnoreCase) > 0)
             {
                 message = "別画面でログイン中のためご利用いただけません。";
-                loginResult = LOGIN_RESULT.LOGIN_FAILED_ANOTHER_LOGIN;
+                loginResult = LOGIN_RESULT.LOGIN_RESULT_OTHERWINDOW;
                 return true;
             }
             return false;
@@ -241,7 +241,7 @@ namespace SbiFx
         public override int Fx_CreateOrder(ORDER_INFO reqInfo)
         {
             this.m_sLastOrderMessage = "";
-            String biddingKind = reqInfo.kind == SELL_BUY_KIND.SELL ? "BID" : "ASK";
+            String biddingKind = reqInfo.kind == SELL_BUY_KIND.SELL_BUY_KIND_SELL ? "BID" : "ASK";
             int symbolID = reqInfo.symbolID;
             double lots = reqInfo.lots;
             try
@@ -347,11 +347,11 @@ namespace SbiFx
             this.m_sLastOrderMessage = "";
             string strSignal = "";
             string symbol = "";
-            strSignal = reqInfo.kind == SELL_BUY_KIND.SELL ? "BID" : "ASK";
+            strSignal = reqInfo.kind == SELL_BUY_KIND.SELL_BUY_KIND_SELL ? "BID" : "ASK";
             int symbolID = reqInfo.symbolID;
             symbol = pairCurrency[symbolID];
             double dblSettleLots = 0;
-            if (reqInfo.kind == SELL_BUY_KIND.SELL)
+            if (reqInfo.kind == SELL_BUY_KIND.SELL_BUY_KIND_SELL)
             {
                 dblSettleLots = reqInfo.dblCurLots[1];
             }
@@ -620,14 +620,14 @@ namespace SbiFx
                         }
                         nIndexCurrency = href.IndexOf("meigaraId=");
                         posInfo.symbol = href.Substring(nIndexCurrency + 10, 7);
-                        posInfo.kind = (he.InnerHtml.Trim().Substring(2) == "買") ? SELL_BUY_KIND.SELL : SELL_BUY_KIND.BUY;
+                        posInfo.kind = (he.InnerHtml.Trim().Substring(2) == "買") ? SELL_BUY_KIND.SELL_BUY_KIND_SELL : SELL_BUY_KIND.SELL_BUY_KIND_BUY;
                         if (nTDCount == 14)
                         {
                             posInfo.time = parent.Children[nTDCount - 12].InnerText.Trim();
                             posInfo.order_number = parent.Children[nTDCount - 11].InnerText.Trim();
                             posInfo.rate = parent.Children[nTDCount - 10].InnerText.Trim();
-                            posInfo.sell_amount = (posInfo.kind == SELL_BUY_KIND.SELL) ? double.Parse(parent.Children[nTDCount - 8].InnerText.Trim()) : 0;
-                            posInfo.buy_amount = (posInfo.kind == SELL_BUY_KIND.BUY) ? double.Parse(parent.Children[nTDCount - 8].InnerText.Trim()) : 0;
+                            posInfo.sell_amount = (posInfo.kind == SELL_BUY_KIND.SELL_BUY_KIND_SELL) ? double.Parse(parent.Children[nTDCount - 8].InnerText.Trim()) : 0;
+                            posInfo.buy_amount = (posInfo.kind == SELL_BUY_KIND.SELL_BUY_KIND_BUY) ? double.Parse(parent.Children[nTDCount - 8].InnerText.Trim()) : 0;
                             string value = parent.Children[nTDCount - 9].InnerText.Trim();
                             string[] ss = value.Split("\r\n".ToArray<char>(), StringSplitOptions.RemoveEmptyEntries);
                             posInfo.realized_rate = double.Parse(ss[0]);
@@ -642,8 +642,8 @@ namespace SbiFx
                             posInfo.time = parent.Children[nTDCount - 11].InnerText.Trim();
                             posInfo.order_number = parent.Children[nTDCount - 10].InnerText.Trim();
                             posInfo.rate = parent.Children[nTDCount - 9].InnerText.Trim();
-                            posInfo.sell_amount = (posInfo.kind == SELL_BUY_KIND.SELL) ? double.Parse(parent.Children[nTDCount - 7].InnerText.Trim()) : 0;
-                            posInfo.buy_amount = (posInfo.kind == SELL_BUY_KIND.BUY) ? double.Parse(parent.Children[nTDCount - 7].InnerText.Trim()) : 0;
+                            posInfo.sell_amount = (posInfo.kind == SELL_BUY_KIND.SELL_BUY_KIND_SELL) ? double.Parse(parent.Children[nTDCount - 7].InnerText.Trim()) : 0;
+                            posInfo.buy_amount = (posInfo.kind == SELL_BUY_KIND.SELL_BUY_KIND_BUY) ? double.Parse(parent.Children[nTDCount - 7].InnerText.Trim()) : 0;
                             string value = parent.Children[nTDCount - 8].InnerText.Trim();
                             string[] ss = value.Split("\r\n".ToArray<char>(), StringSplitOptions.RemoveEmptyEntries);
                             posInfo.realized_rate = double.Parse(ss[0]);
@@ -658,8 +658,8 @@ namespace SbiFx
                             posInfo.time = parent.Children[nTDCount - 12].InnerText.Trim();
                             posInfo.order_number = parent.Children[nTDCount - 11].InnerText.Trim();
                             posInfo.rate = parent.Children[nTDCount - 10].InnerText.Trim();
-                            posInfo.sell_amount = (posInfo.kind == SELL_BUY_KIND.SELL) ? double.Parse(parent.Children[nTDCount - 8].InnerText.Trim()) : 0;
-                            posInfo.buy_amount = (posInfo.kind == SELL_BUY_KIND.BUY) ? double.Parse(parent.Children[nTDCount - 8].InnerText.Trim()) : 0;
+                            posInfo.sell_amount = (posInfo.kind == SELL_BUY_KIND.SELL_BUY_KIND_SELL) ? double.Parse(parent.Children[nTDCount - 8].InnerText.Trim()) : 0;
+                            posInfo.buy_amount = (posInfo.kind == SELL_BUY_KIND.SELL_BUY_KIND_BUY) ? double.Parse(parent.Children[nTDCount - 8].InnerText.Trim()) : 0;
                             string value = parent.Children[nTDCount - 9].InnerText.Trim(); 
                             string[] ss = value.Split("\r\n".ToArray<char>(), StringSplitOptions.RemoveEmptyEntries);
                             posInfo.realized_rate = double.Parse(ss[0]);
@@ -886,20 +886,20 @@ namespace SbiFx
                 {
                     continue;
                 }
-                if (sellBuy == SELL_BUY_KIND.BUY && posInfo.buy_amount <= 0)
+                if (sellBuy == SELL_BUY_KIND.SELL_BUY_KIND_BUY && posInfo.buy_amount <= 0)
                 {
                     continue;
                 }
-                if (sellBuy == SELL_BUY_KIND.SELL && posInfo.sell_amount <= 0)
+                if (sellBuy == SELL_BUY_KIND.SELL_BUY_KIND_SELL && posInfo.sell_amount <= 0)
                 {
                     continue;
                 }
                 double profit1 = 0;
-                if (sellBuy == SELL_BUY_KIND.BUY && posInfo.buy_amount > 0)
+                if (sellBuy == SELL_BUY_KIND.SELL_BUY_KIND_BUY && posInfo.buy_amount > 0)
                 {
                     profit1 = (double.Parse(rates[0]) - posInfo.realized_rate) * posInfo.buy_amount * lotUnit;
                 }
-                else if (sellBuy == SELL_BUY_KIND.SELL && posInfo.sell_amount > 0)
+                else if (sellBuy == SELL_BUY_KIND.SELL_BUY_KIND_SELL && posInfo.sell_amount > 0)
                 {
                     profit1 = (posInfo.realized_rate - double.Parse(rates[1])) * posInfo.sell_amount * lotUnit;
                 }

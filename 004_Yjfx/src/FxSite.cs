@@ -72,13 +72,13 @@ namespace Yjfx
             {
                 if (string.IsNullOrWhiteSpace(m_sUsername) || string.IsNullOrWhiteSpace(m_sPassword))
                 {
-                    return CFxSite.LOGIN_RESULT.LOGIN_PAGE_WRONG_PASSWORD;
+                    return CFxSite.LOGIN_RESULT.LOGIN_RESULT_INCORRECT_LOGIN_INFO;
                 }
 
                 Fx_Browser.Navigate(m_sLoginURL);
                 if (WaitLoadPage(40) == -1)
                 {
-                    return CFxSite.LOGIN_RESULT.LOGIN_PAGE_TIMEOUT;
+                    return CFxSite.LOGIN_RESULT.LOGIN_RESULT_TIMEOUT;
                 }
 
                 HtmlDocument doc = null;
@@ -90,7 +90,7 @@ namespace Yjfx
                     System.Threading.Thread.Sleep(100);
                     if (CheckTimeOuted(10))
                     {
-                        return CFxSite.LOGIN_RESULT.LOGIN_PAGE_TIMEOUT;
+                        return CFxSite.LOGIN_RESULT.LOGIN_RESULT_TIMEOUT;
                     }
                     doc = GetDocument();
                     if (doc == null)
@@ -114,7 +114,7 @@ namespace Yjfx
 
                 if (WaitLoadPage(40) == -1)
                 {
-                    return CFxSite.LOGIN_RESULT.LOGIN_PAGE_TIMEOUT;
+                    return CFxSite.LOGIN_RESULT.LOGIN_RESULT_TIMEOUT;
                 }
 
                 StartCheckTime();
@@ -125,13 +125,13 @@ namespace Yjfx
                     if (CheckTimeOuted(20))
                     {
                         System.Console.WriteLine("Login Timeouted");
-                        return CFxSite.LOGIN_RESULT.LOGIN_PAGE_TIMEOUT;
+                        return CFxSite.LOGIN_RESULT.LOGIN_RESULT_TIMEOUT;
                     }
                     Application.DoEvents();
                     System.Threading.Thread.Sleep(500);
                     if (Fx_Browser.Url.AbsoluteUri.IndexOf("lzca.pc.cot001.servlet.COt00102") > -1)
                     {
-                        CFxSite.LOGIN_RESULT loginResult = CFxSite.LOGIN_RESULT.LOGIN_PAGE_FAIL;
+                        CFxSite.LOGIN_RESULT loginResult = CFxSite.LOGIN_RESULT.LOGIN_RESULT_OTHER_ERROR;
                         if (!LoginError(ref loginResult))
                         {
                             continue;
@@ -147,9 +147,9 @@ namespace Yjfx
             }
             catch (Exception /*e*/)
             {
-                return CFxSite.LOGIN_RESULT.LOGIN_PAGE_FAIL;
+                return CFxSite.LOGIN_RESULT.LOGIN_RESULT_OTHER_ERROR;
             }
-            return CFxSite.LOGIN_RESULT.LOGIN_SUCESS;
+            return CFxSite.LOGIN_RESULT.LOGIN_RESULT_SUCCESS;
         }
 
         public override bool Fx_CheckLogin()
@@ -191,7 +191,7 @@ namespace Yjfx
             string strError = doc.Body.InnerText;
             if (strError.IndexOf("ご入力の外貨exデモ口座番号(ログインID)は") > -1)
             {
-                loginResult = CFxSite.LOGIN_RESULT.LOGIN_PAGE_WRONG_PASSWORD;
+                loginResult = CFxSite.LOGIN_RESULT.LOGIN_RESULT_INCORRECT_LOGIN_INFO;
                 return true;
             }
             return false;
@@ -365,7 +365,7 @@ namespace Yjfx
                 string strParam = "";
                 string[] rate = getRateByCurrency(reqInfo.symbolID);
                 // Do Order
-                if (reqInfo.kind == CFxSite.SELL_BUY_KIND.SELL)
+                if (reqInfo.kind == CFxSite.SELL_BUY_KIND.SELL_BUY_KIND_SELL)
                 {
                     strParam = "CANCELDIV=0&SLIPPAGE=3%2E0&RKEY=" + strKey + "&P006=" + rate[0] 
                         + "&P005=0&P004=0&P003=" + (reqInfo.lots * Fx_LotUnit).ToString() + "&P002=1&P001=" + (reqInfo.symbolID + 1).ToString() + "&SESN=undefined&AKEY=FLASH%2EHt10001";
@@ -459,7 +459,7 @@ namespace Yjfx
             string sig = "";
             string sym = "";
 
-            if (reqInfo.kind == CFxSite.SELL_BUY_KIND.SELL)
+            if (reqInfo.kind == CFxSite.SELL_BUY_KIND.SELL_BUY_KIND_SELL)
             {
                 sig = "BID";
             }
@@ -471,7 +471,7 @@ namespace Yjfx
             sym = pairCurrency[nSymbolID];
 
             double nMyLot = 0;
-            if (reqInfo.kind == CFxSite.SELL_BUY_KIND.SELL)
+            if (reqInfo.kind == CFxSite.SELL_BUY_KIND.SELL_BUY_KIND_SELL)
             {
                 nMyLot = reqInfo.dblCurLots[1];// long;
             }
@@ -1208,13 +1208,13 @@ namespace Yjfx
 
                     if (sType == "買")
                     {
-                        info.kind = CFxSite.SELL_BUY_KIND.BUY;
+                        info.kind = CFxSite.SELL_BUY_KIND.SELL_BUY_KIND_BUY;
                         info.buy_amount = System.Double.Parse(strLot) / Fx_LotUnit;
                         info.sell_amount = 0;
                     }
                     else
                     {
-                        info.kind = CFxSite.SELL_BUY_KIND.SELL;
+                        info.kind = CFxSite.SELL_BUY_KIND.SELL_BUY_KIND_SELL;
                         info.sell_amount = System.Double.Parse(strLot) / Fx_LotUnit;
                         info.buy_amount = 0;
                     }

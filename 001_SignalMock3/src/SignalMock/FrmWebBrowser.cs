@@ -96,7 +96,7 @@ namespace SignalMock
             // <site_name>.FxSite.
             string sFilePath = System.IO.Path.Combine(Application.StartupPath, this_site.site_name + ".dll");
             if (!File.Exists(sFilePath))
-                return CFxSite.LOGIN_RESULT.E_OTHERERROR;
+                return CFxSite.LOGIN_RESULT.LOGIN_RESULT_OTHER_ERROR;
             Assembly dll = System.Reflection.Assembly.LoadFile(sFilePath);
             CFxSite.CFxSiteAbstract site = (CFxSite.CFxSiteAbstract)dll.CreateInstance(this_site.site_name + ".FxSite");
             // Login runs only when the browser has no page, is off site_url_one, or is on
@@ -108,14 +108,14 @@ namespace SignalMock
                 site.Fx_Browser = this.bet_Browser;
                 site.InitializeBrowser();
                 LOGIN_RESULT sts = site.Fx_Login(this_site.login_user, this_site.login_pwd);
-                if (sts == LOGIN_RESULT.E_SUCCESS)
+                if (sts == LOGIN_RESULT.LOGIN_RESULT_SUCCESS)
                 {
                     // Both worker loops run on this flag; LogOut clears it.
                     m_bRunning = true;
                 }
                 return sts;
             }
-            return LOGIN_RESULT.E_ALREADY;
+            return LOGIN_RESULT.LOGIN_RESULT_ALREADY;
         }
 
         public void flashSpeedOrder(int nPairIndex)
