@@ -142,6 +142,7 @@ namespace SignalMock
             m_siteInfo = this_site;
             site.Fx_Browser = this.bet_Browser;
             site.InitializeBrowser();
+            site.Fx_SetSiteLoginInfo(this_site.login_user, this_site.login_pwd);
             m_fxSiteController = (CFxSiteAbstract)site;
             // Both workers loop only while m_bRunning is true, so this must follow a successful
             // SiteLogin or they stop at once. m_siteInfo and the controller are set first because
