@@ -368,7 +368,7 @@ namespace SbiFx
                 return 0;
             }
             
-            return 0;
+            return -1;
         }
 
         public override int Fx_SettleAllOrder(int symbolID)

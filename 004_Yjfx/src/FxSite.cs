@@ -334,7 +334,7 @@ namespace Yjfx
                     return -1;
                 }
 
-                strResponse = doc.Body.InnerText.Trim();
+                strResponse = htmlDoc.Body.InnerText.Trim();
                 if (strResponse.IndexOf("注文を受付できません") > -1)
                 {// Order Error
                     m_sLastOrderMessage = "注文を受付できません。";
@@ -484,7 +484,7 @@ namespace Yjfx
             {
                 return SettleMyOrder(sig, sym, reqInfo.lots);
             }
-            return 0;
+            return -1;
         }
 
 

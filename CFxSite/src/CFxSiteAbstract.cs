@@ -199,27 +199,32 @@ namespace CFxSite
             return WaitLoaded(win, 30);
         }
 
+        /// <summary>
+        /// 前回の待機の後に読み込みを終えたURLの中に、そのページ(フレーム)のURLが現れるまで待つ。
+        /// 読み込みが待機より先に終わっていても取りこぼさない。
+        /// </summary>
         private int WaitLoaded(HtmlWindow win, int nSeconds)
         {
-            lock (m_lstLoadedUrl)
-            {
-                m_lstLoadedUrl.Clear();
-            }
+            int nResult = -1;
             DateTime dtStart = DateTime.Now;
-            while ((DateTime.Now - dtStart).TotalSeconds <= nSeconds)
+            while (nResult == -1 && (DateTime.Now - dtStart).TotalSeconds <= nSeconds)
             {
                 Application.DoEvents();
-                Thread.Sleep(50);
                 Uri url = (win == null) ? Fx_Browser.Url : win.Url;
                 lock (m_lstLoadedUrl)
                 {
                     if (url != null && m_lstLoadedUrl.Contains(url.AbsoluteUri))
                     {
-                        return 0;
+                        nResult = 0;
                     }
                 }
+                Thread.Sleep(50);
             }
-            return -1;
+            lock (m_lstLoadedUrl)
+            {
+                m_lstLoadedUrl.Clear();
+            }
+            return nResult;
         }
 
         public void StartCheckTime()

@@ -54,7 +54,7 @@ namespace CFxSite
         public string symbol;
         public SELL_BUY_KIND kind;
         public double lots;
-        public double[] dblCurLots = new double[2];   // [0]:買い保有ロット, [1]:売り保有ロット
+        public double[] dblCurLots = new double[2];   // [0]:売りポジションのロット, [1]:買いポジションのロット (売り決済は[1]を、買い決済は[0]を閉じる)
     }
 
     public struct SITE_PROPERTY

@@ -16,10 +16,11 @@ BASE = {"USD": 150.0, "EUR": 162.0, "GBP": 190.0, "AUD": 98.0, "NZD": 90.0, "CAD
 def quote(pair):
     """(bid, ask) of 'AAA/BBB' now, as floats rounded to the pair's digits."""
     a, b = pair.split("/")
-    digits = 3 if b == "JPY" else 5
+    big = b == "JPY" and BASE[a] > 1
+    digits = 3 if big else 5
     phase = sum(map(ord, pair))
     mid = BASE[a] / BASE[b] * (1 + 0.002 * math.sin(time.time() / 5.0 + phase))
-    half = 0.003 if b == "JPY" else 0.00003
+    half = 0.003 if big else 0.00003
     return round(mid - half, digits), round(mid + half, digits)
 
 
@@ -46,6 +47,7 @@ def redirect(url):
     return Response(status=302, location=url)
 
 
+sys.modules["server"] = sys.modules[__name__]     # the site modules' `import server` is this module, not a second copy
 SITES = {}
 for name in ("calnonex", "sbifx", "yjfx"):
     try:

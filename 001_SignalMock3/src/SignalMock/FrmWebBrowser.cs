@@ -124,7 +124,9 @@ namespace SignalMock
             {
                 if (m_lstSpeedDlg[count].mnCurrencyPairIndex == nPairIndex)
                 {
-
+                    m_lstSpeedDlg[count].Show();
+                    m_lstSpeedDlg[count].WindowState = FormWindowState.Normal;
+                    m_lstSpeedDlg[count].Activate();
                 }
             }
         }

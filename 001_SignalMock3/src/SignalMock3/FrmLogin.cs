@@ -512,7 +512,8 @@ namespace SignalMock3
             {
                 // The MyWebClient argument is 10000, intended as the timeout for the request.
                 var myWebClient = new MyWebClient(10000);
-                Stream stream = myWebClient.OpenRead(VERSIONURL);
+                string strUrl = new IniFile(getIniPath()).IniReadValue("setting", "VERSIONURL");
+                Stream stream = myWebClient.OpenRead(strUrl == "" ? VERSIONURL : strUrl);
                 StreamReader sr = new StreamReader(stream);
                 strVersion = sr.ReadToEnd();
             }
