@@ -436,8 +436,8 @@ namespace Calnonex
         {
             m_sLastOrderMessage = "";
             double dblLots = 0;
-            // strSignal is the side of the positions being settled: it filters the list, and buys close on the bid panel.
-            string strSignal = reqInfo.kind == SELL_BUY_KIND.SELL_BUY_KIND_SELL ? "SELL" : "BUY";
+            // Settling a sell position is a buy, and settling a buy position is a sell.
+            string strSignal = reqInfo.kind == SELL_BUY_KIND.SELL_BUY_KIND_SELL ? "BUY" : "SELL";
             if (reqInfo.kind == SELL_BUY_KIND.SELL_BUY_KIND_SELL)
             {
                 dblLots = reqInfo.dblCurLots[1];

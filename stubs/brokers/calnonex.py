@@ -1,7 +1,7 @@
 # Stand-in for Calnonex's demo FX website (demo.calnonex.co.jp/fxcwebpresen-otc): login, the top page (rate board,
 # menu, iframe "main"), streaming orders, positions, settlement, group settlement, the account and logout, as
 # 002_Calnonex reads them. Demo account: 口座番号 90000001, password demo1234. 1 Lot = 1,000 currency units.
-import datetime, html, json, math, secrets
+import datetime, json, math, secrets
 import server
 
 HOSTS = ["demo.calnonex.co.jp"]
@@ -13,7 +13,6 @@ UNIT = 1000
 LEVERAGE = 25
 ACCOUNTS = {"90000001": {"pw": "demo1234", "balance": 1000000, "start": 1000000, "pos": [], "no": 0, "result": ""}}
 JST = datetime.timezone(datetime.timedelta(hours=9))
-esc = html.escape
 SIDE = {"BUY": "買", "SELL": "売"}
 
 
@@ -359,19 +358,10 @@ def view_group(a, q):
     body = ('<h3>一括決済 確認</h3><p>%s %sの建玉 %s通貨をすべて決済します。</p><table class="list"><thead><tr><th>建玉番号</th>'
             '<th>通貨ペア</th><th>売買</th><th>建玉数量</th><th>約定価格</th></tr></thead><tbody>%s</tbody></table>'
             '<form name="GroupSettlementForm" action="GroupSettlement.do" method="post"><input type="hidden" '
-            'name="productId" value="%s"><input type="hidden" name="buySellType" value="%s"><input type="button" '
-            'id="doGroupSettlement" value="一括決済を実行" onclick="execGroupSettlement()"></form><p id="status"></p>' % (
-                pair, SIDE[side], num_s(sum(p["units"] for p in ps)), rows, pair, side))
-    # The order is sent after a "processing" pause, as the real desk does (the plug-in sleeps 500 ms after the click
-    # before it starts waiting for the result page).
-    script = """
-function execGroupSettlement() {
-  document.getElementById('doGroupSettlement').disabled = true;
-  document.getElementById('status').innerText = '処理中です。しばらくお待ちください。';
-  setTimeout(function () { document.forms['GroupSettlementForm'].submit(); }, 1500);
-}
-"""
-    return page("一括決済", body, script)
+            'name="productId" value="%s"><input type="hidden" name="buySellType" value="%s"><input type="submit" '
+            'id="doGroupSettlement" value="一括決済を実行"></form>' % (pair, SIDE[side], num_s(sum(p["units"] for p in ps)),
+                                                                  rows, pair, side))
+    return page("一括決済", body)
 
 
 def group_settle(a, form):

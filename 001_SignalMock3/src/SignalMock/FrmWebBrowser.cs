@@ -357,6 +357,7 @@ namespace SignalMock
         {
             double allprofit = GetAllPositionProfit();
             SITE_PROPERTY sp = m_fxSiteController.site_property;
+            sp.margin_used = GetCurrentMarginUsed();
             sp.allprofit = allprofit;
             sp.equity = sp.balance + sp.allprofit;
             // Assigned back so the update holds even when site_property returns a copy.

@@ -77,7 +77,6 @@ namespace SignalMock
             this.nudLots.Minimum = new decimal(new int[] { 1, 0, 0, 0 });
             this.nudLots.Maximum = new decimal(new int[] { 1000, 0, 0, 0 });
             this.nudLots.Value = new decimal(new int[] { 1, 0, 0, 0 });
-            this.nudLots.TextAlign = System.Windows.Forms.HorizontalAlignment.Right;
             this.nudLots.Location = new System.Drawing.Point(212, 32);
             this.nudLots.Name = "nudLots";
             this.nudLots.Size = new System.Drawing.Size(70, 20);
@@ -316,7 +315,6 @@ namespace SignalMock
             this.Controls.Add(this.btnLogout);
             this.Controls.Add(this.lblStatus);
             this.DisplayHeader = false;
-            this.Font = new System.Drawing.Font("Meiryo UI", 9F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(128)));
             this.GradientBackground = true;
             this.GradientFirst = System.Drawing.Color.White;
             this.GradientSecond = System.Drawing.Color.Silver;

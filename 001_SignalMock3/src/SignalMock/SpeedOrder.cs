@@ -74,7 +74,7 @@ namespace SignalMock
         }
 
         /// <summary>
-        /// この通貨ペアの保有ロット {買い, 売り}。ORDER_INFO.dblCurLotsと同じ並び。
+        /// この通貨ペアの保有ロット {売り, 買い}。ORDER_INFO.dblCurLotsと同じ並び(売決済は買いを閉じる)。
         /// </summary>
         double[] getCurrentLots()
         {
@@ -84,8 +84,8 @@ namespace SignalMock
             {
                 if (pinfo.symbol == getPairName(mnCurrencyPairIndex))
                 {
-                    dblLots[0] += pinfo.buy_amount;
-                    dblLots[1] += pinfo.sell_amount;
+                    dblLots[0] += pinfo.sell_amount;
+                    dblLots[1] += pinfo.buy_amount;
                 }
             }
             return dblLots;
@@ -101,8 +101,8 @@ namespace SignalMock
             lblBid.Text = sRate[0];
             lblAsk.Text = sRate[1];
             double[] dblLots = getCurrentLots();
-            lblBuyLots.Text = "買 " + dblLots[0] + " ロット";
-            lblSellLots.Text = "売 " + dblLots[1] + " ロット";
+            lblBuyLots.Text = "買 " + dblLots[1] + " ロット";
+            lblSellLots.Text = "売 " + dblLots[0] + " ロット";
             lblBuyProfit.Text = "損益 " + fxSite.GetPositionProfit(mnCurrencyPairIndex, SELL_BUY_KIND.SELL_BUY_KIND_BUY).ToString("#,0") + " 円";
             lblSellProfit.Text = "損益 " + fxSite.GetPositionProfit(mnCurrencyPairIndex, SELL_BUY_KIND.SELL_BUY_KIND_SELL).ToString("#,0") + " 円";
             m_linkedwebForm.setMarginRatio();
