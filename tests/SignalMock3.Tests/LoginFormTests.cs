@@ -133,6 +133,7 @@ namespace SignalMock3.Tests
                 Ui.OnDialog = frm => frmAbout = frm;
                 Ui.Call(frmLogin, "stripMenuAbout_Click", null, EventArgs.Empty);
                 Assert.IsType<FrmAboutUs>(frmAbout);
+                frmLogin.removeWebForm(frmWeb);
                 frmLogin.Hide();
                 Ui.Call(frmLogin, "notify_DoubleClick", null, EventArgs.Empty);
                 Assert.True(frmLogin.Visible);

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
@@ -23,6 +24,29 @@ namespace SignalMock3.Tests
         public static readonly string IniPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "FxAgent", "setting.ini");
         public const string VersionUrl = "http://127.0.0.1:18081/wordpress/fxagentcheck.php";
         static Process m_version;
+        static BlockingCollection<Action> m_queue = new BlockingCollection<Action>();
+        // One UI thread for every test, as in the program: mono's WinForms posts to the first one.
+        static Thread m_uiThread = StartUiThread();
+
+        static Thread StartUiThread()
+        {
+            Thread th = new Thread(() =>
+            {
+                while (true)
+                {
+                    Action action;
+                    if (m_queue.TryTake(out action, 50))
+                    {
+                        action();
+                    }
+                    Application.DoEvents();
+                }
+            });
+            th.IsBackground = true;
+            th.SetApartmentState(ApartmentState.STA);
+            th.Start();
+            return th;
+        }
 
         public static List<string> Messages = new List<string>();
         public static DialogResult Answer = DialogResult.OK;
@@ -31,13 +55,13 @@ namespace SignalMock3.Tests
 
         public static Process StartVersionServer(int nPort, string sVersion)
         {
-            Process proc = Process.Start(new ProcessStartInfo("python3", string.Format("{0}/stubs/version/server.py {1} {2}", RepoRoot, nPort, sVersion)) { UseShellExecute = false });
+            Process proc = Process.Start(new ProcessStartInfo("python3", string.Format("{0}/stubs/version/server.py {1} {2}", RepoRoot, nPort, sVersion)) { UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true });
             Thread.Sleep(500);
             return proc;
         }
 
         /// <summary>
-        /// A fresh setting.ini (only the version URL) and default settings, then the action on an STA thread.
+        /// A fresh setting.ini (only the version URL) and default settings, then the action on the UI thread.
         /// </summary>
         public static void Run(Action action, string sVersionUrl = VersionUrl)
         {
@@ -53,7 +77,8 @@ namespace SignalMock3.Tests
             Answer = DialogResult.OK;
             OnDialog = null;
             ExceptionDispatchInfo error = null;
-            Thread th = new Thread(() =>
+            ManualResetEvent evDone = new ManualResetEvent(false);
+            m_queue.Add(() =>
             {
                 System.Windows.Forms.Timer tmr = new System.Windows.Forms.Timer { Interval = 50 };
                 tmr.Tick += (s, e) => AnswerDialogs();
@@ -71,10 +96,9 @@ namespace SignalMock3.Tests
                 {
                     frm.Dispose();
                 }
+                evDone.Set();
             });
-            th.SetApartmentState(ApartmentState.STA);
-            th.Start();
-            th.Join();
+            evDone.WaitOne();
             if (error != null)
             {
                 error.Throw();
