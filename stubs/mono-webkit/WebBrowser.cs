@@ -35,6 +35,9 @@ namespace Mono.WebKit
                     }
                 }
                 h.Patch(typeof(System.Windows.Forms.HtmlElement).GetMethod("Focus"), new HarmonyMethod(typeof(WebBrowser).GetMethod("Skip", BindingFlags.NonPublic | BindingFlags.Static)));
+                // mono's WinForms refreshes the page each time the form is disabled or enabled (around every modal
+                // dialog) and drops WebBrowser.Document until it reloads; IE does neither. Nothing else refreshes.
+                h.Patch(typeof(System.Windows.Forms.WebBrowser).GetMethod("Refresh", new[] { typeof(System.Windows.Forms.WebBrowserRefreshOption) }), new HarmonyMethod(typeof(WebBrowser).GetMethod("Skip", BindingFlags.NonPublic | BindingFlags.Static)));
             }
             catch (System.Exception e)
             {

@@ -40,6 +40,7 @@ namespace SignalMock3.Tests
             SpeedOrder dlg = frmLogin.m_lstWebForms[0].getOrderDlgList()[0];
             CFxSiteAbstract fxSite = dlg.m_linkedwebForm.m_fxSiteController;
             Assert.True(Ui.WaitFor(() => fxSite.site_property.updatetime != default(DateTime) && dlg.lblBid.Text != "0"));
+            Assert.True(Ui.WaitFor(() => !Ui.Get<bool>(dlg.m_linkedwebForm, "m_bPositionChanged")));
             return dlg;
         }
 
