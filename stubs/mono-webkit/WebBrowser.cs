@@ -171,9 +171,7 @@ namespace Mono.WebKit
         public bool Back() => false;
         public bool Forward() => false;
         public void Home() { }
-        // mono's WinForms calls Refresh (here) each time the form is disabled or enabled, as around every modal
-        // dialog; IE doesn't reload then, and nothing else calls it.
-        public void Reload() { }
+        public void Reload() { Top.Go(Top.Url, "GET", null, true); }
         public void Reload(ReloadOption option) { Reload(); }
         public void Stop() { Interlocked.Increment(ref Top.Seq); }
         public void Go(int index) { }
