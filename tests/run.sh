@@ -14,6 +14,7 @@ pkill -f stubs/version/server.py
 total=$(grep -oE 'Total: [0-9]+' /tmp/signalmock3-tests.log | tail -1 | grep -oE '[0-9]+')
 failed=$(grep -oE 'Failed: [0-9]+' /tmp/signalmock3-tests.log | tail -1 | grep -oE '[0-9]+')
 errors=$(grep -oE 'Errors: [0-9]+' /tmp/signalmock3-tests.log | tail -1 | grep -oE '[0-9]+')
-echo "$(( ${total:-0} - ${failed:-0} )) passed, $(( ${failed:-0} + ${errors:-0} )) failed"
+fatal=$(grep -c 'FATAL ERROR' /tmp/signalmock3-tests.log)
+echo "$(( ${total:-0} - ${failed:-0} )) passed, $(( ${failed:-0} + ${errors:-0} + fatal )) failed"
 [ -n "$total" ] && [ "$total" -gt 0 ] || rc=1
 exit $rc

@@ -227,7 +227,9 @@ namespace SignalMock3.Tests
                 CFxSiteAbstract fxSite = dlg.m_linkedwebForm.m_fxSiteController;
                 DateTime dtUpdated = fxSite.site_property.updatetime;
                 dlg.btnRefresh.PerformClick();
-                Assert.True(Ui.WaitFor(() => fxSite.site_property.updatetime != dtUpdated));
+                // Both refreshes end before the log out, which waits only 300 ms for the order thread.
+                Assert.True(Ui.WaitFor(() => fxSite.site_property.updatetime != dtUpdated
+                    && !Ui.Get<bool>(dlg.m_linkedwebForm, "m_bPositionChanged") && !Ui.Get<bool>(dlg.m_linkedwebForm, "m_bRequestAccount")));
                 dlg.updateOrderInfo();
                 Assert.Equal(fxSite.site_property.balance, Number(dlg.lblBalance));
                 Assert.True(fxSite.site_property.balance > 0);
