@@ -1,10 +1,14 @@
 using System;
 using System.Collections;
+using System.Drawing;
 using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Net;
+using System.Net.Sockets;
+using System.Text;
 using System.Text.RegularExpressions;
+using System.Threading;
 using System.Windows.Forms;
 using CFxSite;
 using SignalMock;
@@ -33,6 +37,12 @@ namespace SignalMock3.Tests
             Ui.Get<TextBox>(frmLogin, "txtUsername").Text = account[0];
             Ui.Get<TextBox>(frmLogin, "txtPassword").Text = strPwd ?? account[1];
             Ui.Get<Button>(frmLogin, "btnLogin").PerformClick();
+            return OrderWindow(frmLogin);
+        }
+
+        // The first order window once its site's rates and positions have come in; null when no site is logged in.
+        static SpeedOrder OrderWindow(FrmLogin frmLogin)
+        {
             if (frmLogin.m_lstWebForms.Count == 0)
             {
                 return null;
@@ -112,6 +122,36 @@ namespace SignalMock3.Tests
                 Assert.Equal("このFXサイトには既にログインされています。", Ui.Messages.Last());
                 frmLogin.LogOutWebBrowser(dlg.m_linkedwebForm);
             });
+        }
+
+        [Fact]
+        public void AutoLoginWaitsForASlowVersionCheck()
+        {
+            // A version server that answers after the 500 ms auto-login timer.
+            TcpListener listener = new TcpListener(IPAddress.Loopback, 18083);
+            listener.Start();
+            listener.BeginAcceptTcpClient(ar =>
+            {
+                using (TcpClient client = listener.EndAcceptTcpClient(ar))
+                {
+                    NetworkStream stream = client.GetStream();
+                    stream.Read(new byte[4096], 0, 4096);
+                    Thread.Sleep(1000);
+                    byte[] data = Encoding.ASCII.GetBytes("HTTP/1.0 200 OK\r\nContent-Length: 5\r\n\r\n0.0.1");
+                    stream.Write(data, 0, data.Length);
+                }
+            }, null);
+            Ui.Run(() =>
+            {
+                LoginFormTests.SaveAccount("Calnonex", "90000001", "demo1234", true);
+                FrmLogin frmLogin = new FrmLogin();
+                frmLogin.Show();
+                Assert.True(Ui.WaitFor(() => frmLogin.m_lstWebForms.Count == 1, 15));
+                SpeedOrder dlg = OrderWindow(frmLogin);
+                Assert.True(dlg.Visible);
+                frmLogin.LogOutWebBrowser(dlg.m_linkedwebForm);
+            }, "http://127.0.0.1:18083/wordpress/fxagentcheck.php");
+            listener.Stop();
         }
 
         [Theory]
@@ -282,6 +322,8 @@ namespace SignalMock3.Tests
                 Assert.True(Ui.WaitFor(() => dlg.m_linkedwebForm.getSpeedDlgCount() == 1));
                 dlg.updateOrderInfo();
                 Assert.Contains("セッションが切れました", dlg.lblStatus.Text);
+                // Every label of the window is high enough for its text to be drawn (mono draws nothing otherwise).
+                Assert.All(dlg.Controls.OfType<Label>(), lbl => Assert.True(TextRenderer.MeasureText(lbl.Text, lbl.Font, new Size(lbl.Width, 0), TextFormatFlags.WordBreak).Height <= lbl.Height, lbl.Name));
                 Assert.False(dlg.btnBuy.Enabled);
             });
         }

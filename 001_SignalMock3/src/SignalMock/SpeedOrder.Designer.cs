@@ -68,7 +68,7 @@ namespace SignalMock
             this.lblLotsCaption.TextAlign = System.Drawing.ContentAlignment.MiddleRight;
             this.lblLotsCaption.Location = new System.Drawing.Point(140, 35);
             this.lblLotsCaption.Name = "lblLotsCaption";
-            this.lblLotsCaption.Size = new System.Drawing.Size(70, 15);
+            this.lblLotsCaption.Size = new System.Drawing.Size(70, 18);
             this.lblLotsCaption.TabIndex = 2;
             this.lblLotsCaption.Text = "ロット数";
             // 
@@ -138,7 +138,7 @@ namespace SignalMock
             this.lblSellLots.TextAlign = System.Drawing.ContentAlignment.MiddleCenter;
             this.lblSellLots.Location = new System.Drawing.Point(10, 132);
             this.lblSellLots.Name = "lblSellLots";
-            this.lblSellLots.Size = new System.Drawing.Size(130, 15);
+            this.lblSellLots.Size = new System.Drawing.Size(130, 18);
             this.lblSellLots.TabIndex = 8;
             this.lblSellLots.Text = "売 0 ロット";
             // 
@@ -148,7 +148,7 @@ namespace SignalMock
             this.lblBuyLots.TextAlign = System.Drawing.ContentAlignment.MiddleCenter;
             this.lblBuyLots.Location = new System.Drawing.Point(152, 132);
             this.lblBuyLots.Name = "lblBuyLots";
-            this.lblBuyLots.Size = new System.Drawing.Size(130, 15);
+            this.lblBuyLots.Size = new System.Drawing.Size(130, 18);
             this.lblBuyLots.TabIndex = 9;
             this.lblBuyLots.Text = "買 0 ロット";
             // 
@@ -158,7 +158,7 @@ namespace SignalMock
             this.lblSellProfit.TextAlign = System.Drawing.ContentAlignment.MiddleCenter;
             this.lblSellProfit.Location = new System.Drawing.Point(10, 149);
             this.lblSellProfit.Name = "lblSellProfit";
-            this.lblSellProfit.Size = new System.Drawing.Size(130, 15);
+            this.lblSellProfit.Size = new System.Drawing.Size(130, 18);
             this.lblSellProfit.TabIndex = 10;
             this.lblSellProfit.Text = "損益 0 円";
             // 
@@ -168,7 +168,7 @@ namespace SignalMock
             this.lblBuyProfit.TextAlign = System.Drawing.ContentAlignment.MiddleCenter;
             this.lblBuyProfit.Location = new System.Drawing.Point(152, 149);
             this.lblBuyProfit.Name = "lblBuyProfit";
-            this.lblBuyProfit.Size = new System.Drawing.Size(130, 15);
+            this.lblBuyProfit.Size = new System.Drawing.Size(130, 18);
             this.lblBuyProfit.TabIndex = 11;
             this.lblBuyProfit.Text = "損益 0 円";
             // 
@@ -208,7 +208,7 @@ namespace SignalMock
             this.lblMarginRatio.TextAlign = System.Drawing.ContentAlignment.MiddleCenter;
             this.lblMarginRatio.Location = new System.Drawing.Point(10, 234);
             this.lblMarginRatio.Name = "lblMarginRatio";
-            this.lblMarginRatio.Size = new System.Drawing.Size(130, 15);
+            this.lblMarginRatio.Size = new System.Drawing.Size(130, 18);
             this.lblMarginRatio.TabIndex = 15;
             this.lblMarginRatio.Text = "維持率 0.00 %";
             // 
@@ -218,7 +218,7 @@ namespace SignalMock
             this.lblBalance.TextAlign = System.Drawing.ContentAlignment.MiddleCenter;
             this.lblBalance.Location = new System.Drawing.Point(152, 234);
             this.lblBalance.Name = "lblBalance";
-            this.lblBalance.Size = new System.Drawing.Size(130, 15);
+            this.lblBalance.Size = new System.Drawing.Size(130, 18);
             this.lblBalance.TabIndex = 16;
             this.lblBalance.Text = "残高 0 円";
             // 
@@ -247,7 +247,7 @@ namespace SignalMock
             this.lblStatus.BackColor = System.Drawing.Color.Transparent;
             this.lblStatus.Location = new System.Drawing.Point(10, 290);
             this.lblStatus.Name = "lblStatus";
-            this.lblStatus.Size = new System.Drawing.Size(272, 30);
+            this.lblStatus.Size = new System.Drawing.Size(272, 35);
             this.lblStatus.TabIndex = 19;
             this.lblStatus.Text = "";
             // 

@@ -534,8 +534,12 @@ namespace SignalMock3
 
         private void tmrCheckAutoLogin_Tick(object sender, EventArgs e)
         {
-            // The timer fires once. It is stopped first so a slow login does not trigger another
-            // click.
+            // The timer ticks until the version check has revealed the login button, then it is
+            // stopped first so a slow login does not trigger another click.
+            if (!btnLogin.Visible)
+            {
+                return;
+            }
             tmrCheckAutoLogin.Stop();
             if (txtUsername.Text != "" && txtPassword.Text != "")
             {
