@@ -293,9 +293,7 @@ namespace Calnonex
                 Directory.CreateDirectory(strPath);
             }
             
-            // OpenOrCreate does not truncate, so a shorter write leaves the tail of the earlier
-            // file in place.
-            FileStream fw = new FileStream(Path.Combine(strPath,FileName + ".txt"), FileMode.OpenOrCreate, FileAccess.Write);
+            FileStream fw = new FileStream(Path.Combine(strPath,FileName + ".txt"), FileMode.Create, FileAccess.Write);
 
             byte[] bodyBytes = new UTF8Encoding(true).GetBytes(data);
 
@@ -616,7 +614,7 @@ namespace Calnonex
             {
 
             }
-            return 0;
+            return -1;
         }
 
         private int SetSettleLots(string strSignal, string strSymbol, double dblSettleLots)
@@ -656,6 +654,7 @@ namespace Calnonex
                 return -1;
             }
             double lots = 0;
+            string strCarry = "";
             HtmlElementCollection inputElements = null;
             foreach (HtmlElement ele in tbodyCollection)
             {
@@ -680,6 +679,7 @@ namespace Calnonex
                         continue;
                     }
                     inputElements[0].SetAttribute("value", lots.ToString());
+                    strCarry += String.Format("<input type=\"hidden\" name=\"{0}\" value=\"{1}\">", inputElements[0].GetAttribute("name"), lots);
                 }
                 else
                 {
@@ -710,10 +710,13 @@ namespace Calnonex
                         {
                             return -1;
                         }
-                        // Recurses on the next page with the lots still remaining. Only the inputs
-                        // on the page being shown are submitted.
+                        // Recurses on the next page with the lots still remaining. The page change
+                        // drops this page's inputs, so they are carried into the submitted form.
                         if (SetSettleLots(strSignal,strSignal, dblSettleLots) != -1)
                         {
+                            HtmlElement eleCarry = doc1.CreateElement("span");
+                            eleCarry.InnerHtml = strCarry;
+                            doc1.GetElementById("ListContractForm").AppendChild(eleCarry);
                             break;
                         }
                         else
@@ -897,7 +900,7 @@ namespace Calnonex
 
             }
            
-            return true;
+            return false;
         }
         #region other API
 

@@ -32,7 +32,7 @@ namespace SbiFx
             site_property.leverage = 10;
             Fx_LotUnit = 10000;//Lot Unit
 
-            ServicePointManager.SecurityProtocol = SecurityProtocolType.Ssl3;
+            ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls12;
 
         }
         public string strSesn = "";
@@ -678,6 +678,7 @@ namespace SbiFx
             }
             catch (Exception )
             {
+                return -1;
             }
             return 0;
         }
@@ -830,15 +831,16 @@ namespace SbiFx
             string Content = "";
             try
             {
-                WebClient myWebClient = new WebClient();
+                using (WebClient myWebClient = new WebClient())
                 //指定したURLのデータの読み込みを行うストリームを取得します
                 //文字列などはUTF8形式でダウンロードします。
-                Stream myStream;
-                myStream = myWebClient.OpenRead(url);
+                using (Stream myStream = myWebClient.OpenRead(url))
                 //ストリームから読み込むためのStreamReaderを作成
-                StreamReader sr = new StreamReader(myStream);
-                //最後までストリームを読み込む
-                Content = sr.ReadToEnd();
+                using (StreamReader sr = new StreamReader(myStream))
+                {
+                    //最後までストリームを読み込む
+                    Content = sr.ReadToEnd();
+                }
             }
             catch (Exception)
             {
@@ -858,7 +860,7 @@ namespace SbiFx
                 System.IO.Directory.CreateDirectory(folderName);
             }
 
-            FileStream localFile = new FileStream(System.IO.Path.Combine(folderName, FileName + ".txt"), FileMode.OpenOrCreate, FileAccess.Write);
+            FileStream localFile = new FileStream(System.IO.Path.Combine(folderName, FileName + ".txt"), FileMode.Create, FileAccess.Write);
             Byte[] Content = new System.Text.UTF8Encoding(true).GetBytes(data);
             localFile.Flush();
             localFile.Write(Content, 0, Content.Length);

@@ -48,7 +48,7 @@ namespace Yjfx
             site_property.leverage = 1;
 
 
-            ServicePointManager.SecurityProtocol = SecurityProtocolType.Ssl3;
+            ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls12;
         }
 
         public override void InitializeBrowser()
@@ -248,14 +248,12 @@ namespace Yjfx
             string strBuffer = "";
             try
             {
-                WebClient webClient = new WebClient();
-                Stream stream = webClient.OpenRead(url);
-
-                StreamReader reader = new StreamReader(stream);
-                strBuffer = reader.ReadToEnd();
-                reader.Close();
-                stream.Close();
-                webClient.Dispose();
+                using (WebClient webClient = new WebClient())
+                using (Stream stream = webClient.OpenRead(url))
+                using (StreamReader reader = new StreamReader(stream))
+                {
+                    strBuffer = reader.ReadToEnd();
+                }
             }
             catch (Exception /*e*/)
             {
@@ -342,6 +340,10 @@ namespace Yjfx
                 }
 
                 string strData = "";
+                if (m_orderWeb != null)
+                {
+                    m_orderWeb.Dispose();
+                }
                 m_orderWeb = new WebBrowser();
                 m_orderWeb.DocumentCompleted += orderBrowser_DocumentCompleted;
                 // Request Key
@@ -412,7 +414,7 @@ namespace Yjfx
             catch (Exception /*e*/)
             {
             }
-            return 0;
+            return -1;
         }
 
         /********************************************
@@ -693,6 +695,10 @@ namespace Yjfx
 
                 // Request Key
                 string strData = "";
+                if (m_orderWeb != null)
+                {
+                    m_orderWeb.Dispose();
+                }
                 m_orderWeb = new WebBrowser();
                 m_orderWeb.DocumentCompleted += orderBrowser_DocumentCompleted;
                 m_orderWeb.Navigate(@"https://d.gaikaex.net/servlet/lzca.pc.cht100.servlet.CHt10099?AKEY=FLASH.Ht10099");

@@ -58,7 +58,7 @@ namespace Mono.WebKit
         public override IDocument Owner { get { Last = this; return W.D; } }
         public override INode Parent => L(() => Of(E.ParentElement, W));
         public override string LocalName => E.LocalName;
-        public IElement AppendChild(IElement child) { throw new NotImplementedException(); }
+        public IElement AppendChild(IElement child) { L(() => E.AppendChild(((Elem)child).E)); return child; }
         public void Blur() { }
         public void Focus() { }
         public bool HasAttribute(string name) => L(() => E.HasAttribute(name));

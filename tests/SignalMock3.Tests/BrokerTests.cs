@@ -209,6 +209,63 @@ namespace SignalMock3.Tests
             });
         }
 
+        [Fact]
+        public void CalnonexSettleOverTwoPagesSettlesEveryLot()
+        {
+            Run("Calnonex", (frmLogin, dlg) =>
+            {
+                Order(dlg, dlg.btnSettleAll, 1);
+                // 101 one-lot buys placed from a second session: the settle list shows 100 a page.
+                CookieContainer cookies = new CookieContainer();
+                Post(cookies, "Login.do", "loginId=90000001&password=demo1234");
+                for (int nTemp = 0; nTemp < 101; nTemp++)
+                {
+                    Post(cookies, "StreamingOrder.do", "productId=USD%2FJPY&buySellType=BUY&orderAmount=1&agreed=on");
+                }
+                // The position list holds two pages of 20, so the held lots are given here.
+                ORDER_INFO reqInfo = new ORDER_INFO { symbolID = dlg.mnCurrencyPairIndex, symbol = "USD/JPY", kind = SELL_BUY_KIND.SELL_BUY_KIND_SELL, lots = 101, dblCurLots = new double[] { 0, 101 } };
+                dlg.m_linkedwebForm.REQ_SettleOrder(dlg, reqInfo);
+                Assert.True(Ui.WaitFor(() => dlg.lblStatus.Text.StartsWith("売決済"), 120));
+                Assert.True(Ui.WaitFor(() => !Ui.Get<bool>(dlg.m_linkedwebForm, "m_bPositionChanged"), 60));
+                Assert.Equal("売決済 USD/JPY 101ロット : 成功しました。", dlg.lblStatus.Text);
+                Assert.Empty(Positions(dlg, SELL_BUY_KIND.SELL_BUY_KIND_BUY));
+            });
+        }
+
+        static void Post(CookieContainer cookies, string strPath, string strBody)
+        {
+            HttpWebRequest req = (HttpWebRequest)WebRequest.Create("https://demo.calnonex.co.jp/fxcwebpresen-otc/" + strPath);
+            req.Method = "POST";
+            req.CookieContainer = cookies;
+            req.ContentType = "application/x-www-form-urlencoded";
+            byte[] data = Encoding.ASCII.GetBytes(strBody);
+            using (Stream stream = req.GetRequestStream())
+            {
+                stream.Write(data, 0, data.Length);
+            }
+            req.GetResponse().Close();
+        }
+
+        [Fact]
+        public void MarginCountsAPositionOfAnUnlistedPairUnderItsYenPair()
+        {
+            Ui.Run(() =>
+            {
+                FrmWebBrowser frmWeb = new FrmWebBrowser();
+                frmWeb.m_siteInfo = (SiteInfo)SiteList.items[0];
+                frmWeb.m_fxSiteController = PluginTests.LoadSite("Calnonex");
+                frmWeb.m_dicRates["USD/JPY"] = new T_RATE { sPairName = "USD/JPY", sBid = "150", sAsk = "150.01" };
+                SITE_PROPERTY sp = frmWeb.m_fxSiteController.site_property;
+                sp.leverage = 25;
+                frmWeb.m_fxSiteController.site_property = sp;
+                // USD/CHF isn't listed for Calnonex; USD/JPY is.
+                frmWeb.m_fxSiteController.Fx_PositionList.Add(new POSITION_INFO { symbol = "USD/CHF", rate = "0.9", buy_amount = 2 });
+                frmWeb.setMarginRatio();
+                Assert.Equal(Math.Ceiling(150 * 1000 * 2 / 25.0), frmWeb.m_fxSiteController.site_property.margin_used);
+                frmWeb.Dispose();
+            });
+        }
+
         [Theory]
         [InlineData("Calnonex")]
         [InlineData("SbiFx")]
@@ -267,7 +324,7 @@ namespace SignalMock3.Tests
                 CFxSiteAbstract fxSite = dlg.m_linkedwebForm.m_fxSiteController;
                 DateTime dtUpdated = fxSite.site_property.updatetime;
                 dlg.btnRefresh.PerformClick();
-                // Both refreshes end before the log out, which waits only 300 ms for the order thread.
+                // Both refreshes end before the figures are read.
                 Assert.True(Ui.WaitFor(() => fxSite.site_property.updatetime != dtUpdated
                     && !Ui.Get<bool>(dlg.m_linkedwebForm, "m_bPositionChanged") && !Ui.Get<bool>(dlg.m_linkedwebForm, "m_bRequestAccount")));
                 dlg.updateOrderInfo();

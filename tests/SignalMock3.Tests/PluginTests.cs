@@ -1,4 +1,5 @@
 using System.IO;
+using System.Net;
 using System.Reflection;
 using System.Windows.Forms;
 using CFxSite;
@@ -25,6 +26,28 @@ namespace SignalMock3.Tests
             Assert.Equal(nPairs, site.SITECURRENCY.Length);
             Assert.Equal(sFirst, site.SITECURRENCY[0]);
             Assert.Equal(dblLotUnit, site.Fx_LotUnit);
+            Assert.False(ServicePointManager.SecurityProtocol.HasFlag(SecurityProtocolType.Ssl3));
+        }
+
+        [Fact]
+        public void PageErrorsAreReportedAsFailures()
+        {
+            // With no page yet, or the site's login page in place of the trading page, each call throws
+            // inside the plug-in, which must answer failure rather than success.
+            ORDER_INFO reqInfo = new ORDER_INFO { symbolID = 0, symbol = "USD/JPY", kind = SELL_BUY_KIND.SELL_BUY_KIND_SELL, lots = 1, dblCurLots = new double[] { 1, 1 } };
+            Assert.Equal(-1, LoadSite("SbiFx").Fx_GetPositionList());
+            Assert.Equal(-1, LoadSite("Yjfx").Fx_CreateOrder(reqInfo));
+            Ui.Run(() =>
+            {
+                CFxSiteAbstract site = LoadSite("Calnonex");
+                site.Fx_Browser = new WebBrowser();
+                site.InitializeBrowser();
+                site.Fx_Browser.Navigate("https://demo.calnonex.co.jp/fxcwebpresen-otc/Login.do");
+                Assert.Equal(0, site.WaitLoadPage(20));
+                Assert.Equal(-1, site.Fx_SettleOrder(reqInfo));
+                Assert.Equal(-1, site.Fx_SettleAllOrder(0));
+                site.Fx_Browser.Dispose();
+            });
         }
 
         [Fact]

@@ -65,12 +65,18 @@ namespace SignalMock
 
         public void appendSpeedOrderDlg(SpeedOrder pOrderDlg)
         {
-            m_lstSpeedDlg.Add(pOrderDlg);
+            lock (m_lstSpeedDlg)
+            {
+                m_lstSpeedDlg.Add(pOrderDlg);
+            }
         }
 
         public void removeSpeedOrderDlg(SpeedOrder pOrderDlg)
         {
-            m_lstSpeedDlg.Remove(pOrderDlg);
+            lock (m_lstSpeedDlg)
+            {
+                m_lstSpeedDlg.Remove(pOrderDlg);
+            }
         }
 
         //있는지 검사
@@ -174,11 +180,16 @@ namespace SignalMock
 
         public void LogOut()
         {
-            // Clearing the flag first lets both worker loops end; their 100 ms sleeps fit inside
-            // the 300 ms wait.
+            // Clearing the flag first lets both worker loops end.
             m_bRunning = false;
             bLogOut = true;
-            System.Threading.Thread.Sleep(300);
+            // Waits for both workers to end; messages are pumped meanwhile, so a page load the order
+            // worker waits for still completes.
+            while (m_orderThread.IsAlive || m_rateThread.IsAlive)
+            {
+                Application.DoEvents();
+                System.Threading.Thread.Sleep(50);
+            }
             for (int count = m_lstSpeedDlg.Count - 1; count >= 0; count--)
             {
                 m_lstSpeedDlg[count].bSiteLogin = false;
@@ -304,7 +315,7 @@ namespace SignalMock
                     continue;
                 }
                 // Starts at the site-wide lot unit and is replaced by the per-pair unit when the
-                // position's own symbol is listed.
+                // position's own symbol is listed; otherwise its margin counts under its yen pair.
                 double m_lotsize = m_fxSiteController.Fx_LotUnit;
      
 
@@ -312,6 +323,10 @@ namespace SignalMock
                 if (k != -1)
                 {
                     m_lotsize = m_fxSiteController.getCurrencyLotUnit(k);
+                }
+                else
+                {
+                    k = nCurrencyIndex;
                 }
                 // Buy margin is priced at element 0 (bid) and sell margin at element 1 (ask).
                 // Example: rate 150, lot unit 10000, amount 2, leverage 25 gives ceil(150 × 10000
@@ -490,10 +505,14 @@ namespace SignalMock
 
         void CloseAllSpeedDlgButOne()
         {
-            // Stops at index 1, keeping the first dialog open.
-            for (int count = m_lstSpeedDlg.Count() - 1; count >= 1; count--)
+            // Stops at index 1, keeping the first dialog open. The lock keeps the UI thread from
+            // changing the list meanwhile.
+            lock (m_lstSpeedDlg)
             {
-                m_lstSpeedDlg[count].CloseDlg();
+                for (int count = m_lstSpeedDlg.Count() - 1; count >= 1; count--)
+                {
+                    m_lstSpeedDlg[count].CloseDlg();
+                }
             }
         }
         public void processOrderThread()
@@ -564,9 +583,12 @@ namespace SignalMock
         /// </summary>
         public void updateAllOrderDlg()
         {
-            for (int nTemp = 0; nTemp < m_lstSpeedDlg.Count(); nTemp++)
+            lock (m_lstSpeedDlg)
             {
-                m_lstSpeedDlg[nTemp].updatePositionCallBack();
+                for (int nTemp = 0; nTemp < m_lstSpeedDlg.Count(); nTemp++)
+                {
+                    m_lstSpeedDlg[nTemp].updatePositionCallBack();
+                }
             }
         }
         public void appendOrderQueue(T_ORDERQUEUE orderQueue)

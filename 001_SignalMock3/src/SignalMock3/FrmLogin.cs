@@ -192,10 +192,14 @@ namespace SignalMock3
                     default:
                         break;
                 }
-                showMessageBox(strMsg, strTitle);
                 // Login_Site added its browser form to the end of the list, so closing the last
-                // form undoes that failed attempt.
-                removeLastWebForm();
+                // form undoes that failed attempt. An unsupported site added none and was already
+                // told by Login_Site.
+                if (result != LOGIN_RESULT.LOGIN_RESULT_UNSUPPORTED)
+                {
+                    showMessageBox(strMsg, strTitle);
+                    removeLastWebForm();
+                }
 
                 setLoadingForm(false);
                 // A previous auto-login or shown order window may have hidden this form, so it is
@@ -364,6 +368,7 @@ namespace SignalMock3
                 strsite = cursiteInfo.site_name;
                 rowitem = new string[1] { strsite};
                 ListViewItem lvitem = new ListViewItem(rowitem);
+                lvitem.Name = strsite;
                 lvitem.ImageKey = strsite.ToLower();
 
                 // Skips site names that are already in the list, so duplicate entries in SiteList
@@ -510,12 +515,14 @@ namespace SignalMock3
             string strVersion = "";
             try
             {
-                // The MyWebClient argument is 10000, intended as the timeout for the request.
-                var myWebClient = new MyWebClient(10000);
                 string strUrl = new IniFile(getIniPath()).IniReadValue("setting", "VERSIONURL");
-                Stream stream = myWebClient.OpenRead(strUrl == "" ? VERSIONURL : strUrl);
-                StreamReader sr = new StreamReader(stream);
-                strVersion = sr.ReadToEnd();
+                // The MyWebClient argument is 10000, intended as the timeout for the request.
+                using (var myWebClient = new MyWebClient(10000))
+                using (Stream stream = myWebClient.OpenRead(strUrl == "" ? VERSIONURL : strUrl))
+                using (StreamReader sr = new StreamReader(stream))
+                {
+                    strVersion = sr.ReadToEnd();
+                }
             }
             catch (Exception e)
             {
