@@ -831,11 +831,11 @@ namespace SbiFx
             string Content = "";
             try
             {
-                using (WebClient myWebClient = new WebClient())
                 //指定したURLのデータの読み込みを行うストリームを取得します
                 //文字列などはUTF8形式でダウンロードします。
-                using (Stream myStream = myWebClient.OpenRead(url))
                 //ストリームから読み込むためのStreamReaderを作成
+                using (WebClient myWebClient = new WebClient())
+                using (Stream myStream = myWebClient.OpenRead(url))
                 using (StreamReader sr = new StreamReader(myStream))
                 {
                     //最後までストリームを読み込む
