@@ -13,7 +13,7 @@ if ! grep -q "^VERSIONURL=" "$ini" 2> /dev/null; then
 fi
 dotnet build SignalMock3.sln -nologo -v q
 # The engine goes next to the exe with its package dlls (newer than the program's own copies of the shared ones).
-cp stubs/mono-webkit/bin/Debug/net48/*.dll 001_SignalMock3/bin/Debug/net48/
+cp stubs/mono-webkit/bin/Debug/net48/*.dll SignalMock3/bin/Debug/net48/
 export MONO_BROWSER_ENGINE=webkit MONO_IOMAP=all
-cd 001_SignalMock3/bin/Debug/net48
+cd SignalMock3/bin/Debug/net48
 if [ -n "${DISPLAY:-}" ]; then mono SignalMock3.exe; else xvfb-run -a -s "-screen 0 1280x1024x24" mono SignalMock3.exe; fi

@@ -1,6 +1,6 @@
 # Stand-in for Calnonex's demo FX website (demo.calnonex.co.jp/fxcwebpresen-otc): login, the top page (rate board,
 # menu, iframe "main"), streaming orders, positions, settlement, group settlement, the account and logout, as
-# 002_Calnonex reads them. Demo account: 口座番号 90000001, password demo1234. 1 Lot = 1,000 currency units.
+# Calnonex reads them. Demo account: 口座番号 90000001, password demo1234. 1 Lot = 1,000 currency units.
 import datetime, json, math, secrets
 import server
 

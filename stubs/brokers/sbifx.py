@@ -1,5 +1,5 @@
 # Stand-in for SBI証券 FX's demo website (fx-demo.sbisec.co.jp/forex_demo): login, the top frameset (header, order,
-# priceFrame), the rate feed, new market orders, positions, settlement, the account and logout, as 003_SbiFx reads them.
+# priceFrame), the rate feed, new market orders, positions, settlement, the account and logout, as SbiFx reads them.
 # Demo account: ID sbidemo, password sbi12345 (also the order password). 1 lot = 10,000 units (HKD, CNY, KRW, MXN: 100,000).
 import datetime, html, math, secrets, time
 import server
