@@ -16,24 +16,24 @@ namespace SignalMock
         private void InitializeComponent()
         {
             System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(FrmWebBrowser));
-            this.bet_Browser = new System.Windows.Forms.WebBrowser();
+            this.web_Browser = new System.Windows.Forms.WebBrowser();
             this.SuspendLayout();
             // 
-            // bet_Browser
+            // web_Browser
             // 
-            this.bet_Browser.AllowWebBrowserDrop = false;
-            resources.ApplyResources(this.bet_Browser, "bet_Browser");
-            this.bet_Browser.CausesValidation = false;
-            this.bet_Browser.IsWebBrowserContextMenuEnabled = false;
-            this.bet_Browser.MinimumSize = new System.Drawing.Size(20, 20);
-            this.bet_Browser.Name = "bet_Browser";
-            this.bet_Browser.ScriptErrorsSuppressed = true;
+            this.web_Browser.AllowWebBrowserDrop = false;
+            resources.ApplyResources(this.web_Browser, "web_Browser");
+            this.web_Browser.CausesValidation = false;
+            this.web_Browser.IsWebBrowserContextMenuEnabled = false;
+            this.web_Browser.MinimumSize = new System.Drawing.Size(20, 20);
+            this.web_Browser.Name = "web_Browser";
+            this.web_Browser.ScriptErrorsSuppressed = true;
             // 
             // FrmWebBrowser
             // 
             resources.ApplyResources(this, "$this");
             this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
-            this.Controls.Add(this.bet_Browser);
+            this.Controls.Add(this.web_Browser);
             this.MaximizeBox = false;
             this.Name = "FrmWebBrowser";
             this.ShowInTaskbar = false;
@@ -42,6 +42,6 @@ namespace SignalMock
             this.ResumeLayout(false);
         }
 
-        private System.Windows.Forms.WebBrowser bet_Browser;
+        private System.Windows.Forms.WebBrowser web_Browser;
     }
 }

@@ -55,7 +55,7 @@ namespace SignalMock
             bLogOut = false;
             m_bSessionClosed = false;
             // Overrides the designer setting, so script error dialogs are shown.
-            bet_Browser.ScriptErrorsSuppressed = false;
+            web_Browser.ScriptErrorsSuppressed = false;
         }
 
         public List<SpeedOrder> getOrderDlgList()
@@ -107,11 +107,11 @@ namespace SignalMock
             CFxSite.CFxSiteAbstract site = (CFxSite.CFxSiteAbstract)dll.CreateInstance(this_site.site_name + ".FxSite");
             // Login runs only when the browser has no page, is off site_url_one, or is on
             // site_url_two or site_url_three; otherwise the session counts as already open.
-            if (this.bet_Browser.Url == null || this.bet_Browser.Url.AbsoluteUri.IndexOf(this_site.site_url_one) == -1
-                 || this.bet_Browser.Url.AbsoluteUri.IndexOf(this_site.site_url_two) > -1
-                 || this.bet_Browser.Url.AbsoluteUri.IndexOf(this_site.site_url_three) > -1)
+            if (this.web_Browser.Url == null || this.web_Browser.Url.AbsoluteUri.IndexOf(this_site.site_url_one) == -1
+                 || this.web_Browser.Url.AbsoluteUri.IndexOf(this_site.site_url_two) > -1
+                 || this.web_Browser.Url.AbsoluteUri.IndexOf(this_site.site_url_three) > -1)
             {
-                site.Fx_Browser = this.bet_Browser;
+                site.Fx_Browser = this.web_Browser;
                 site.InitializeBrowser();
                 LOGIN_RESULT sts = site.Fx_Login(this_site.login_user, this_site.login_pwd);
                 if (sts == LOGIN_RESULT.LOGIN_RESULT_SUCCESS)
@@ -148,10 +148,10 @@ namespace SignalMock
             Assembly dll = System.Reflection.Assembly.LoadFile(sFilePath);
             CFxSiteAbstract site = (CFxSiteAbstract)dll.CreateInstance(this_site.site_name + ".FxSite");
             m_siteInfo = this_site;
-            site.Fx_Browser = this.bet_Browser;
+            site.Fx_Browser = this.web_Browser;
             site.InitializeBrowser();
             site.Fx_SetSiteLoginInfo(this_site.login_user, this_site.login_pwd);
-            m_fxSiteController = (CFxSiteAbstract)site;
+            m_fxSiteController = site;
             // Both workers loop only while m_bRunning is true, so this must follow a successful
             // SiteLogin or they stop at once. m_siteInfo and the controller are set first because
             // both threads read them.
@@ -170,7 +170,7 @@ namespace SignalMock
             this.Hide();
             if (bLogOut == true)
             {
-                bet_Browser.DocumentText = "";
+                web_Browser.DocumentText = "";
                 System.Threading.Thread.Sleep(500);
             }
             // Closing is always cancelled and the form only hides, so the Close call in LogOut
@@ -240,7 +240,7 @@ namespace SignalMock
             m_dicRates.Clear();
             for (int nTemp = 0; nTemp < m_siteInfo.site_currency.Length; nTemp++)
             {
-                string item = (string)m_siteInfo.site_currency[nTemp];
+                string item = m_siteInfo.site_currency[nTemp];
                 T_RATE rateInfo = new T_RATE();
                 rateInfo.sPairName = item;
                 rateInfo.sAsk = "0";
@@ -281,7 +281,7 @@ namespace SignalMock
         {
             for (int nTemp = 0; nTemp < m_siteInfo.site_currency.Length; nTemp++)
             {
-                if (sPairName == (string)m_siteInfo.site_currency[nTemp])
+                if (sPairName == m_siteInfo.site_currency[nTemp])
                     return nTemp;
             }
             return -1;
@@ -316,13 +316,13 @@ namespace SignalMock
                 }
                 // Starts at the site-wide lot unit and is replaced by the per-pair unit when the
                 // position's own symbol is listed; otherwise its margin counts under its yen pair.
-                double m_lotsize = m_fxSiteController.Fx_LotUnit;
+                double dLotSize = m_fxSiteController.Fx_LotUnit;
      
 
                 int k = getCurrencyIndex(pinfo.symbol);
                 if (k != -1)
                 {
-                    m_lotsize = m_fxSiteController.getCurrencyLotUnit(k);
+                    dLotSize = m_fxSiteController.getCurrencyLotUnit(k);
                 }
                 else
                 {
@@ -332,9 +332,9 @@ namespace SignalMock
                 // Example: rate 150, lot unit 10000, amount 2, leverage 25 gives ceil(150 × 10000
                 // × 2 / 25) = 120000.
                 if (pinfo.buy_amount > 0)
-                    buyMargin[k] += Math.Ceiling((double.Parse(sRate[0])) * m_lotsize * pinfo.buy_amount / dLeverage);
+                    buyMargin[k] += Math.Ceiling((double.Parse(sRate[0])) * dLotSize * pinfo.buy_amount / dLeverage);
                 if (pinfo.sell_amount > 0)
-                    sellMargin[k] += Math.Ceiling((double.Parse(sRate[1])) * m_lotsize * pinfo.sell_amount / dLeverage);
+                    sellMargin[k] += Math.Ceiling((double.Parse(sRate[1])) * dLotSize * pinfo.sell_amount / dLeverage);
             }
             arrPosition.Clear();
             for (int nTemp = 0; nTemp < m_siteInfo.site_currency.Length; nTemp++)
@@ -398,7 +398,7 @@ namespace SignalMock
             for (int nTemp = 0; nTemp < n; nTemp++)
             {
                 POSITION_INFO pinfo = (POSITION_INFO)arrPosition[nTemp];
-                if ((string)m_siteInfo.site_currency[nCurrencyIndex] != pinfo.symbol)
+                if (m_siteInfo.site_currency[nCurrencyIndex] != pinfo.symbol)
                     continue;
                 // Pairs not quoted in yen are converted with the quote currency's yen rate, looked
                 // up once per call. Example: open 1.1000, bid 1.1050, amount 1, lot unit 10000
@@ -538,7 +538,7 @@ namespace SignalMock
 
                     // Runs only with an empty queue, so pending orders always go first; a full
                     // refresh follows an order, a request, or 300 seconds without one.
-                    if (m_bPositionChanged || diffTime.TotalSeconds > 300)
+                    if (m_bPositionChanged || diffTime.TotalSeconds > CGlobalVar.HEARTBEAT_INTERVAL)
                     {
                         updateAccountInfo();
                         updatePositionList();
@@ -560,13 +560,13 @@ namespace SignalMock
                     switch (nextQueue.orderType)
                     {
                         case E_ORDERTYPE.ORDER_CREATE:
-                            nResult = (int)m_fxSiteController.Fx_CreateOrder(nextQueue.reqInfo);
+                            nResult = m_fxSiteController.Fx_CreateOrder(nextQueue.reqInfo);
                             break;
                         case E_ORDERTYPE.ORDER_SETTLE:
-                            nResult = (int)m_fxSiteController.Fx_SettleOrder(nextQueue.reqInfo);
+                            nResult = m_fxSiteController.Fx_SettleOrder(nextQueue.reqInfo);
                             break;
                         case E_ORDERTYPE.ORDER_SETTLEALL:
-                            nResult = (int)m_fxSiteController.Fx_SettleAllOrder(nextQueue.npairIndex);
+                            nResult = m_fxSiteController.Fx_SettleAllOrder(nextQueue.npairIndex);
                             break;
                     }
                     m_bPositionChanged = true;

@@ -61,7 +61,7 @@ namespace SignalMock
             this.Text = lblTitle.Text = strSitename + " : " + strUsername;
             for (int nTemp = 0; nTemp < m_linkedwebForm.m_siteInfo.site_currency.Length; nTemp++)
             {
-                cmbPair.Items.Add((string)m_linkedwebForm.m_siteInfo.site_currency[nTemp]);
+                cmbPair.Items.Add(m_linkedwebForm.m_siteInfo.site_currency[nTemp]);
             }
             cmbPair.SelectedIndex = mnCurrencyPairIndex;
             updateOrderInfo();
@@ -70,7 +70,7 @@ namespace SignalMock
 
         string getPairName(int nPairIndex)
         {
-            return (string)m_linkedwebForm.m_siteInfo.site_currency[nPairIndex];
+            return m_linkedwebForm.m_siteInfo.site_currency[nPairIndex];
         }
 
         /// <summary>
