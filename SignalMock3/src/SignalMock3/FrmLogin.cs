@@ -23,8 +23,7 @@ namespace SignalMock3
         //Save to ini file
         private string getIniPath()
         {
-            string Path = null;
-            Path = Environment.GetFolderPath(System.Environment.SpecialFolder.ApplicationData).ToString();
+            string Path = Environment.GetFolderPath(System.Environment.SpecialFolder.ApplicationData);
             Path += "\\FxAgent";
 
             try
@@ -407,12 +406,12 @@ namespace SignalMock3
                 string strSvAccnt = ini.IniReadValue("app_login_user", "save_account");
                 if (strSvAccnt != "")
                 {
-                    bSaveAccount = bool.Parse(ini.IniReadValue("app_login_user", "save_account"));
+                    bSaveAccount = bool.Parse(strSvAccnt);
                 }
                 string strAutoLogin = ini.IniReadValue("app_login_user", "auto_login");
                 if (strAutoLogin != "")
                 {
-                    bAutoLogin = bool.Parse(ini.IniReadValue("app_login_user", "auto_login"));
+                    bAutoLogin = bool.Parse(strAutoLogin);
                 }
             }
 
@@ -471,26 +470,20 @@ namespace SignalMock3
         {
             // Runs CheckUpdateVersion, then switches to the UI thread to either close the form on
             // an outdated release or reveal the login button.
-            MethodInvoker methodInvoker = null;
-
             CheckUpdateVersion();
             if (this.InvokeRequired)
             {
-                if (methodInvoker == null)
+                this.Invoke(new MethodInvoker(delegate
                 {
-                    methodInvoker = delegate
+                    if (m_bOldVersion)
                     {
-                        if (m_bOldVersion)
-                        {
-                            showMessageBox("新しいバージョンがリリースされています。", "お知らせ");
-                            this.Close();
-                            return;
-                        }
-                        lblVersionChecking.Visible = false;
-                        btnLogin.Visible = true;
-                    };
-                }
-                this.Invoke(methodInvoker);
+                        showMessageBox("新しいバージョンがリリースされています。", "お知らせ");
+                        this.Close();
+                        return;
+                    }
+                    lblVersionChecking.Visible = false;
+                    btnLogin.Visible = true;
+                }));
                 return;
             }
             else
@@ -750,7 +743,7 @@ namespace SignalMock3
                 //apply show browser state to form
                 foreach (FrmWebBrowser webbrowser in m_lstWebForms)
                 {
-                    webbrowser.Visible = (CGlobalVar.m_nShowBrowser == 1) ? true : false;
+                    webbrowser.Visible = CGlobalVar.m_nShowBrowser == 1;
                 }
             }
         }
