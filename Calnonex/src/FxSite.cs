@@ -316,7 +316,6 @@ namespace Calnonex
             {
                 return -1;
             }
-            int nRet;
             try
             {
 
@@ -425,9 +424,8 @@ namespace Calnonex
             }
             catch (Exception)
             {
-                nRet = -1;
             }
-            return nRet; //失敗 異常
+            return -1; //失敗 異常
         }
 
         public override int Fx_SettleOrder(ORDER_INFO reqInfo)
@@ -1195,8 +1193,8 @@ namespace Calnonex
             string strUrl;
             int k1;
             int k2;
-            string[] Regs;
-            string strOk;
+            string[] sArgs;
+            string strCall;
             foreach ( HtmlElement trele in tbodyCollection)
             {
                 
@@ -1263,13 +1261,13 @@ namespace Calnonex
                                     k1 = strUrl.IndexOf(")", k2); ;
                                     if (k1 != -1)
                                     {
-                                        strOk = strUrl.Substring(k2, k1 - k2);
-                                        strOk = strOk.Replace("'", "");
-                                        strOk = strOk.Replace("&nbsp;", "");
-                                        Regs = strOk.Split(',');
-                                        if (Regs.Count() > 3)
+                                        strCall = strUrl.Substring(k2, k1 - k2);
+                                        strCall = strCall.Replace("'", "");
+                                        strCall = strCall.Replace("&nbsp;", "");
+                                        sArgs = strCall.Split(',');
+                                        if (sArgs.Count() > 3)
                                         {
-                                            string strP = Regs[3];
+                                            string strP = sArgs[3];
                                             double.TryParse(strP.Substring(1), out position.swap);
                                         }
 

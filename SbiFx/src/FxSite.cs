@@ -387,7 +387,7 @@ namespace SbiFx
         }
         bool SettleAllMyOrder(string strSignal, string strSymbol, double dblSettleLots = 0)
         {
-            string roppyourl = "https://fx-demo.sbisec.co.jp/forex_demo/trade/client/cyuumon/tatigyokuList.aspx?";
+            string positionListUrl = "https://fx-demo.sbisec.co.jp/forex_demo/trade/client/cyuumon/tatigyokuList.aspx?";
             string urikai = "";
             string strExtra = "";
             if (strSignal == "BID")
@@ -402,8 +402,7 @@ namespace SbiFx
             }
             string meigaraId = "meigaraId=" + strSymbol;
             string date = "date=" + System.DateTime.Now.ToFileTime().ToString() ;
-            roppyourl = roppyourl + meigaraId + "&" + urikai + "&mini=0&" + date;
-            Boolean flag = false;
+            positionListUrl = positionListUrl + meigaraId + "&" + urikai + "&mini=0&" + date;
             try
             {
                 HtmlDocument doc = GetDocument();
@@ -414,7 +413,7 @@ namespace SbiFx
                     return false;
                 }
                 HtmlDocument all = hwAll.Document;
-                hwAll.Navigate(roppyourl);
+                hwAll.Navigate(positionListUrl);
                 if (WaitFrameLoad(hwAll) == -1)
                 {
                     return false;
@@ -519,7 +518,7 @@ namespace SbiFx
             catch (Exception)
             {
             }
-            return flag;
+            return false;
         }
 
         public override void Fx_SetSiteLoginInfo(String struser, String strpwd)
@@ -536,12 +535,11 @@ namespace SbiFx
             }
             m_PositionListTemp.Clear();
 
-            string roppyourl = "https://fx-demo.sbisec.co.jp/forex_demo/trade/client/cyuumon/tatigyokuList.aspx?";
+            string positionListUrl = "https://fx-demo.sbisec.co.jp/forex_demo/trade/client/cyuumon/tatigyokuList.aspx?";
             string urikai = "urikai=1";
-            string tmp = "";
 
             string date = "date=" + System.DateTime.Now.ToFileTime().ToString();
-            roppyourl = roppyourl + tmp + "&" + urikai + "&mini=0&" + date;
+            positionListUrl = positionListUrl + "&" + urikai + "&mini=0&" + date;
             try
             {
                 HtmlDocument doc = GetDocument();
@@ -553,7 +551,7 @@ namespace SbiFx
                 HtmlDocument docAll = hwAll.Document;
 
                 doc.Window.Frames["header"].Navigate("https://fx-demo.sbisec.co.jp/forex_demo/trade/client/topframe0.aspx?type=1&menu=0");
-                doc.Window.Frames["order"].Navigate(roppyourl);
+                doc.Window.Frames["order"].Navigate(positionListUrl);
                 
                 if (WaitFrameLoad(hwAll) == -1)
                 {
@@ -871,7 +869,7 @@ namespace SbiFx
         {
             string[] rates = null;
             double profit = 0;
-            double m_dJaipyRate = 1.0;
+            double dJpyRate = 1.0;
             ArrayList pl = new ArrayList(Fx_PositionList);
             int nCount = pl.Count;
             double lotUnit = Fx_LotUnit;
@@ -909,14 +907,14 @@ namespace SbiFx
                 {
                     if (profit1 > 0)
                     {
-                        m_dJaipyRate = GetJPYRate(posInfo.symbol, true);
+                        dJpyRate = GetJPYRate(posInfo.symbol, true);
                     }
                     else
                     {
-                        m_dJaipyRate = GetJPYRate(posInfo.symbol, false);
+                        dJpyRate = GetJPYRate(posInfo.symbol, false);
                     }
                 }
-                double roundoff = RoundOff(profit1 * m_dJaipyRate);
+                double roundoff = RoundOff(profit1 * dJpyRate);
                 if (roundoff > 0)
                 {
                     roundoff = Math.Floor(roundoff);

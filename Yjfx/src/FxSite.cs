@@ -357,7 +357,7 @@ namespace Yjfx
                 // Get Key
                 //<rkey>174101072017083111345400131994</rkey>
 
-                int nStart = strData.IndexOf("<rkey>") + "</rkey>".Length - 1;
+                int nStart = strData.IndexOf("<rkey>") + "<rkey>".Length;
                 int nEnd = strData.IndexOf("</rkey>");
 
                 XmlReader.Create(new StringReader(strData));
@@ -711,7 +711,7 @@ namespace Yjfx
 
                 // Get Key
                 //<rkey>174101072017083111345400131994</rkey>
-                int nStart = strData.IndexOf("<rkey>") + "</rkey>".Length - 1;
+                int nStart = strData.IndexOf("<rkey>") + "<rkey>".Length;
                 int nEnd = strData.IndexOf("</rkey>");
 
                 XmlReader.Create(new StringReader(strData));
